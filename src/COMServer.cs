@@ -65,7 +65,7 @@ namespace LaunchPadForOBS_5
         public COMServer(DataWrangler datawrangler, string ip, int port)
         {
             DataWrangler = datawrangler;
-            IPAddress ipAddress = IPAddress.Parse(ip);
+            IPAddress ipAddress = ip == "localhost" ? IPAddress.Loopback : IPAddress.Parse(ip);
             server = new TcpListener(ipAddress, port);
             CheckForWebPadTimer.Elapsed += new ElapsedEventHandler(CheckForWebPadTimer_Elapsed);
             CheckForWebPadTimer.Interval = 500;

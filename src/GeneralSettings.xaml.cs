@@ -1,4 +1,3 @@
-using LaunchPadForOBS_5.UserControls;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

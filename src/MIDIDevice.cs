@@ -1,11 +1,9 @@
-using LaunchPadForOBS_5.UserControls;
 using Midi;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
-using static LaunchPadForOBS_5.LaunchpadModel;
 
 namespace LaunchPadForOBS_5
 {   //This class represents either a virtual or a physical launchpad

@@ -1,4 +1,3 @@
-using LaunchPadForOBS_5.UserControls;
 using Midi;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using LaunchPadForOBS_5.net.norbeno.Houston.Midi.Devices;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

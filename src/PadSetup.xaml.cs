@@ -185,7 +185,36 @@ namespace LaunchPadForOBS_5
             }
         }
 
-
+        /// <summary>
+        /// Rebuilds the buttons from CurrentConfig: one horizontal row StackPanel per y in its region
+        /// panel, one button per x, showing the mapped key as Md_NoteOn and Md_ControlChange write it.
+        /// </summary>
+        private void SetupPadButtons()
+        {
+            foreach (string region in Regions)
+            {
+                ((StackPanel)FindName(region)).Children.Clear();
+            }
+            foreach (KeyValuePair<string, PadKey[,]> kvp in CurrentConfig)
+            {
+                for (int y = 0; y < kvp.Value.GetLength(1); y++)
+                {
+                    StackPanel row = new StackPanel() { Orientation = Orientation.Horizontal };
+                    for (int x = 0; x < kvp.Value.GetLength(0); x++)
+                    {
+                        Button button = new Button() { Width = 30, Height = 30, Margin = new Thickness(2) };
+                        PadKey padKey = kvp.Value[x, y];
+                        if (padKey != null)
+                        {
+                            button.Content = string.IsNullOrEmpty(padKey.MidiConfigString) ? padKey.Pitch.ToString().Replace("Neg", "-").Replace("Sharp", "#") : padKey.MidiConfigString;
+                        }
+                        button.Click += XButton_Click;
+                        row.Children.Add(button);
+                    }
+                    ((StackPanel)FindName(kvp.Key)).Children.Add(row);
+                }
+            }
+        }
 
         /// <summary>
         /// Unchecked regions use Hidden rather than Collapsed, so they keep their space and the pad

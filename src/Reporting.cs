@@ -1,3 +1,4 @@
+using LaunchPadForOBS_5.Properties;
 using System;
 using System.IO;
 using System.Net;

@@ -3,7 +3,7 @@ using System.Configuration;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
-namespace LaunchPadForOBS_5
+namespace LaunchPadForOBS_5.Properties
 {
     [CompilerGenerated, GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.8.1.0")]
     internal sealed class Settings : ApplicationSettingsBase
