@@ -284,15 +284,14 @@ namespace LaunchPadForOBS_5
         }
 
         /// <summary>
-        /// Fills the process list for the Add select step. Only window titles containing a
-        /// lowercase "e" are listed, and a process with no main window has an empty title, so it
-        /// never appears.
+        /// Fills the process list for the Add select step. Every process with a main window title is
+        /// listed; a process with no main window has an empty title, so it never appears.
         /// </summary>
         private void GetProcesses()
         {
             foreach(var process in System.Diagnostics.Process.GetProcesses())
             {
-                if (process.MainWindowTitle.IndexOf("e", StringComparison.InvariantCulture) > -1) {
+                if (!string.IsNullOrEmpty(process.MainWindowTitle)) {
                     CBProcess.Items.Add(process.MainWindowTitle);
                 }
             }

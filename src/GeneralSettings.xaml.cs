@@ -124,7 +124,7 @@ namespace LaunchPadForOBS_5
                 sw.Write(str);
             }
             // Only pads already in CurrentPads get their Ignored flag updated; setting Ignored
-            // also forces Active off, but clearing it does not turn Active back on.
+            // also forces Active off, and clearing it turns Active back on.
             foreach (KeyValuePair<int,MidiDevice> pad in dataWrangler.CurrentPads)
             {
                 if (LBBannedPads.Items.Contains(pad.Value.Name))

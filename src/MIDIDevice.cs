@@ -81,11 +81,9 @@ namespace LaunchPadForOBS_5
             set
             {
                 ignored = value;
-                // Ignoring a pad also deactivates it, so SetButtonColor stops sending to it.
-                if(value)
-                {
-                    Active = false;
-                }
+                // Ignoring a pad also deactivates it, so SetButtonColor stops sending to it; clearing
+                // Ignored makes it active again.
+                Active = !value;
                 OnPropertyChanged();
             }
         }

@@ -309,11 +309,9 @@ namespace LaunchPadForOBS_5
             else
             {
                 CurrentConfigs = new Dictionary<string, Dictionary<string, PadKey[,]>>();
-                return;
             }
             // Built-in mappings are added only for pads not already in the file, so a saved
-            // mapping always takes precedence. This merge is reached only when Pads.conf exists;
-            // otherwise the method returns with an empty set.
+            // mapping always takes precedence. This merge also runs when Pads.conf does not exist.
             foreach (KeyValuePair<string, Dictionary<string, PadKey[,]>> pair in DataWrangler.StandartMappings)
             {
                 if (!CurrentConfigs.ContainsKey(pair.Key))
