@@ -58,20 +58,31 @@ namespace LaunchPadForOBS_5
             DataWrangler = dataWrangler;
             PadName = padname;
             LoadConfig();
-
-
-        }
-
-        private void LoadConfig()
-        {
-            LoadConfigFile();
-            // Every known MIDI device feeds this window, so a press on any connected pad is taken
-            // as the mapping for the selected button.
+            // Every known MIDI device feeds this window while it is open, so a press on any
+            // connected pad is taken as the mapping for the selected button. They are hooked once
+            // here, as LoadConfig runs again after Load config from file has closed the window.
             foreach (var mdIn in DataWrangler.MidiWrapper.MidiDevices)
             {
                 mdIn.NoteOn += Md_NoteOn;
                 mdIn.ControlChange += Md_ControlChange;
             }
+        }
+
+        // Save, Cancel, Load config from file and the title bar all close the window, and then
+        // the devices are unhooked, so no press remaps a button of a closed window.
+        protected override void OnClosed(EventArgs e)
+        {
+            foreach (var mdIn in DataWrangler.MidiWrapper.MidiDevices)
+            {
+                mdIn.NoteOn -= Md_NoteOn;
+                mdIn.ControlChange -= Md_ControlChange;
+            }
+            base.OnClosed(e);
+        }
+
+        private void LoadConfig()
+        {
+            LoadConfigFile();
             // Web pads support only the Center region. The other regions are cleared, set to 0 and
             // locked before any saved layout is applied.
             if (DataWrangler.CurrentPads.First(p => p.Value.Name == PadName).Value.IsWeb)
