@@ -77,20 +77,25 @@ namespace LaunchPadForOBS_5
             CheckForWebPadTimer.Stop();
             try
             {
-                for (int i = PingedPads.Count - 1; i >= 0; i--)
+                // the client threads remove answered pings at the same time
+                lock (PingedPads)
                 {
-                    var pad = PingedPads.Keys.ToList()[i];
-                    if (PingedPads[pad] < DateTime.Now.AddSeconds(-20))
+                    for (int i = PingedPads.Count - 1; i >= 0; i--)
                     {
-                        WebPads.Remove(WebPads.First(p => p.Name == pad.Name));
-                        PingedPads.Remove(pad);
+                        var pad = PingedPads.Keys.ToList()[i];
+                        if (PingedPads[pad] < DateTime.Now.AddSeconds(-20))
+                        {
+                            // WebPads is the UI's, so it changes on the UI thread
+                            Application.Current.Dispatcher.Invoke(new Action(() => WebPads.Remove(WebPads.First(p => p.Name == pad.Name))));
+                            PingedPads.Remove(pad);
+                        }
                     }
-                }
-                foreach (MidiDevice MDLoopVariable in WebPads.Where(P => P.IsWeb))
-                {
-                    Send(MDLoopVariable.Name + "|Ping");
-                    if (!PingedPads.ContainsKey(MDLoopVariable))
-                        PingedPads.Add(MDLoopVariable, DateTime.Now);
+                    foreach (MidiDevice MDLoopVariable in WebPads.Where(P => P.IsWeb))
+                    {
+                        Send(MDLoopVariable.Name + "|Ping");
+                        if (!PingedPads.ContainsKey(MDLoopVariable))
+                            PingedPads.Add(MDLoopVariable, DateTime.Now);
+                    }
                 }
             }
             catch (Exception ex)
@@ -112,9 +117,12 @@ namespace LaunchPadForOBS_5
             try
             {
                 server.Stop();
-                foreach (KeyValuePair<string, TcpClient> tcpClient in tcpClients)
+                lock (tcpClients)
                 {
-                    tcpClient.Value.Close();
+                    foreach (KeyValuePair<string, TcpClient> tcpClient in tcpClients)
+                    {
+                        tcpClient.Value.Close();
+                    }
                 }
             }
             catch (Exception) { }
@@ -158,18 +166,24 @@ namespace LaunchPadForOBS_5
             try
             {
                 var client = (TcpClient)obj;
-                tcpClients.Add(Thread.CurrentThread.ManagedThreadId.ToString(), client);
+                lock (tcpClients)
+                {
+                    tcpClients.Add(Thread.CurrentThread.ManagedThreadId.ToString(), client);
+                }
                 var stream = client.GetStream();
                 byte[] bytes = new byte[256];
                 int i;
+                string pending = "";
 
                 while (client.Connected)
                 {
                     while ((i = stream.Read(bytes, 0, bytes.Length)) != 0)
                     {
-                        // Translate data bytes to a ASCII string.
-                        string[] _received = Encoding.ASCII.GetString(bytes, 0, i).Split("<EOM>", StringSplitOptions.RemoveEmptyEntries);
-                        foreach (var item in _received)
+                        // Translate data bytes to a ASCII string. What follows the last <EOM> is a
+                        // message that a later read completes.
+                        string[] _received = (pending + Encoding.ASCII.GetString(bytes, 0, i)).Split("<EOM>");
+                        pending = _received.Last();
+                        foreach (var item in _received.SkipLast(1).Where(m => m != ""))
                         {
                             if (item.StartsWith("CONNECTTOSERVER:"))
                             {
@@ -190,21 +204,37 @@ namespace LaunchPadForOBS_5
                                 {
                                     var Padname = content[0];
                                     var key = content[2];
-                                    var Pad = WebPads.First(pad => pad.Name == Padname);
-                                    Pad.ButtonPress(key);
+                                    // a pad that is no longer known (dropped after 20 s) presses nothing
+                                    var Pad = WebPads.FirstOrDefault(pad => pad.Name == Padname);
+                                    Pad?.ButtonPress(key);
                                 }
                                 else if (content[1].StartsWith("RePing"))
                                 {
-                                    PingedPads.Remove(WebPads.First(p => p.Name == content[0]));
+                                    lock (PingedPads)
+                                    {
+                                        foreach (var pad in PingedPads.Keys.Where(p => p.Name == content[0]).ToList())
+                                            PingedPads.Remove(pad);
+                                    }
                                 }
                             }
                         }
                     }
+                    // Read gives 0 once the client has closed its end, while Connected stays true
+                    break;
                 }
             }
             catch (Exception e)
             {
                 Reporting.Report("Exception: " + e.ToString());
+            }
+            finally
+            {
+                // the connection is over: it is closed and no longer sent to
+                ((TcpClient)obj).Close();
+                lock (tcpClients)
+                {
+                    tcpClients.Remove(Thread.CurrentThread.ManagedThreadId.ToString());
+                }
             }
         }
 
@@ -213,10 +243,13 @@ namespace LaunchPadForOBS_5
             try
             {
                 Byte[] reply = Encoding.ASCII.GetBytes(Message + "<EOM>");
-                if (ClientID == null)
-                    TcpClients[TcpClients.Keys.ToArray()[TcpClients.Count - 1]].GetStream().Write(reply, 0, reply.Length);
-                else
-                    TcpClients[ClientID].GetStream().Write(reply, 0, reply.Length);
+                lock (tcpClients)
+                {
+                    if (ClientID == null)
+                        TcpClients[TcpClients.Keys.ToArray()[TcpClients.Count - 1]].GetStream().Write(reply, 0, reply.Length);
+                    else
+                        TcpClients[ClientID].GetStream().Write(reply, 0, reply.Length);
+                }
             }
             catch (Exception)
             { }

@@ -88,7 +88,7 @@ namespace LaunchPadForOBS_5
                         {
                             pad.RequestSetVirtualButtonColor += (p, request) => server.Send(pad.Name + "|Color|" + request.ConfigString + "|" + request.Color + "|" + request.Blinking);
                         }
-                        // pads are dropped on the server's timer thread
+                        // the pads are drawn again once the collection has changed
                         Dispatcher.BeginInvoke(new Action(UpdatePads));
                     };
                     server.RequestUIReload += (sender, pad) =>
