@@ -42,8 +42,12 @@ namespace LaunchPadForOBS_5
                 MidiInputOutputDevicePair io = new MidiInputOutputDevicePair();
                 io.InputDevice = inputDevice;
                 // Pairs each input with the first output whose name equals, contains or is
-                // contained in the input name; First throws if no output matches.
-                io.OutputDevice = outputs.First(dev => dev.Name == inputDevice.Name || dev.Name.Contains(inputDevice.Name) || inputDevice.Name.Contains(dev.Name));
+                // contained in the input name; an input that no output matches is no pad.
+                io.OutputDevice = outputs.FirstOrDefault(dev => dev.Name == inputDevice.Name || dev.Name.Contains(inputDevice.Name) || inputDevice.Name.Contains(dev.Name));
+                if (io.OutputDevice == null)
+                {
+                    continue;
+                }
                 //add only if its not in the list
                 if (MidiDevices.Count(md => md.Name == inputDevice.Name) == 0)
                 {
