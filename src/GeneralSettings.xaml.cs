@@ -14,6 +14,8 @@ namespace LaunchPadForOBS_5
     public partial class GeneralSettings : Window, System.ComponentModel.INotifyPropertyChanged
     {
         DataWrangler dataWrangler;
+        //the names BannedPads.conf held when the window opened
+        string[] bannedPads;
 
         public bool ReportErrors { get { return Properties.Settings.Default.ReportErorrs; } set { Properties.Settings.Default.ReportErorrs = value; OnPropertyChanged(); } }
         public bool AutoConnect { get { return Properties.Settings.Default.AutoConnect; } set { Properties.Settings.Default.AutoConnect = value; OnPropertyChanged(); } } 
@@ -97,7 +99,7 @@ namespace LaunchPadForOBS_5
             {
                 // Names are stored comma-separated, so a pad name containing a comma cannot
                 // round-trip through this file.
-                string[] bannedPads = sr.ReadToEnd().Split(',');
+                bannedPads = sr.ReadToEnd().Split(',');
 
                 foreach (MidiDevice pad in dataWrangler.MidiWrapper.MidiDevices)
                 {
@@ -115,11 +117,11 @@ namespace LaunchPadForOBS_5
 
         private void ON_OK(object sender, RoutedEventArgs e)
         {
-            // The whole file is rewritten from the banned list box, so pads banned earlier but not
-            // currently connected are dropped.
+            // The whole file is rewritten from the banned list box and the pads banned earlier
+            // that are not connected now, which are in neither list box and so stay banned.
             using(var sw = new StreamWriter(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), AppDomain.CurrentDomain.FriendlyName, "BannedPads.conf")))
             {
-                var bp = LBBannedPads.Items.OfType<Object>().Select(item => item.ToString()).ToArray();
+                var bp = LBBannedPads.Items.OfType<Object>().Select(item => item.ToString()).Concat(bannedPads.Where(name => name != "" && !LBAvailablePads.Items.Contains(name) && !LBBannedPads.Items.Contains(name))).ToArray();
                 var str = String.Join(",", bp);
                 sw.Write(str);
             }
