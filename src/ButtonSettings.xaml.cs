@@ -607,10 +607,11 @@ namespace LaunchPadForOBS_5
 
         private void TBVolumeTextChanged(object sender, TextCompositionEventArgs e)
         {
-            // Checks the text as it would look after this input, with the new input added at the
-            // end. For example, "10" followed by "5" gives "105", which is above 100 and is
+            // Checks the text as it would look after this input, which replaces the selection at
+            // the caret. For example, "10" followed by "5" gives "105", which is above 100 and is
             // rejected.
-            e.Handled = (IsValidText(((TextBox)sender).Text + e.Text) == false);
+            var box = (TextBox)sender;
+            e.Handled = (IsValidText(box.Text.Remove(box.SelectionStart, box.SelectionLength).Insert(box.SelectionStart, e.Text)) == false);
         }
         
         public bool IsValidText(string str)
