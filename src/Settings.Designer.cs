@@ -25,11 +25,11 @@ namespace LaunchPadForOBS_5.Properties
         {
             get
             {
-                return (string)((SettingsBase)this)["UserID"];
+                return (string)this["UserID"];
             }
             set
             {
-                ((SettingsBase)this)["UserID"] = value;
+                this["UserID"] = value;
             }
         }
 
@@ -40,11 +40,11 @@ namespace LaunchPadForOBS_5.Properties
         {
             get
             {
-                return (bool)((SettingsBase)this)["ReportErorrs"];
+                return (bool)this["ReportErorrs"];
             }
             set
             {
-                ((SettingsBase)this)["ReportErorrs"] = value;
+                this["ReportErorrs"] = value;
             }
         }
 
@@ -55,11 +55,11 @@ namespace LaunchPadForOBS_5.Properties
         {
             get
             {
-                return (bool)((SettingsBase)this)["AutoConnect"];
+                return (bool)this["AutoConnect"];
             }
             set
             {
-                ((SettingsBase)this)["AutoConnect"] = value;
+                this["AutoConnect"] = value;
             }
         }
 
@@ -70,11 +70,11 @@ namespace LaunchPadForOBS_5.Properties
         {
             get
             {
-                return (bool)((SettingsBase)this)["AutoWebserver"];
+                return (bool)this["AutoWebserver"];
             }
             set
             {
-                ((SettingsBase)this)["AutoWebserver"] = value;
+                this["AutoWebserver"] = value;
             }
         }
 
@@ -85,11 +85,11 @@ namespace LaunchPadForOBS_5.Properties
         {
             get
             {
-                return (string)((SettingsBase)this)["Endpoints"];
+                return (string)this["Endpoints"];
             }
             set
             {
-                ((SettingsBase)this)["Endpoints"] = value;
+                this["Endpoints"] = value;
             }
         }
 
@@ -100,11 +100,11 @@ namespace LaunchPadForOBS_5.Properties
         {
             get
             {
-                return (bool)((SettingsBase)this)["ReloadConfig"];
+                return (bool)this["ReloadConfig"];
             }
             set
             {
-                ((SettingsBase)this)["ReloadConfig"] = value;
+                this["ReloadConfig"] = value;
             }
         }
 
@@ -115,11 +115,11 @@ namespace LaunchPadForOBS_5.Properties
         {
             get
             {
-                return (bool)((SettingsBase)this)["AutoLoadButtonConfig"];
+                return (bool)this["AutoLoadButtonConfig"];
             }
             set
             {
-                ((SettingsBase)this)["AutoLoadButtonConfig"] = value;
+                this["AutoLoadButtonConfig"] = value;
             }
         }
     }
