@@ -103,8 +103,7 @@ namespace LaunchPadForOBS_5
                         // The device is found by its bracketed name in the entry, for example
                         // "[Mic]". First throws if no device matches, and the catch below handles
                         // that.
-                        int DeviceIndex = dataWrangler.Devices.IndexOf(dataWrangler.Devices.First(sn => ConfigString.Contains("[" + sn + "]")));
-                        LB_Audio_Devices.SelectedItem = dataWrangler.Devices[DeviceIndex];
+                        LB_Audio_Devices.SelectedItem = dataWrangler.Devices.First(sn => ConfigString.Contains("[" + sn + "]"));
 
                         // This reaches the Mute, Raise, Lower and Set radio buttons through the
                         // XAML layout. The first inner StackPanel of the CheckBox content must
@@ -129,13 +128,13 @@ namespace LaunchPadForOBS_5
                             var SetVolumeRB = AudioFunctions.Where(rb => ((RadioButton)rb).Content.GetType() == typeof(StackPanel));
                             ((RadioButton)SetVolumeRB.First(rb => ((TextBlock)((StackPanel)((RadioButton)rb).Content).Children[0]).Text.Contains("Set volume"))).IsChecked = true;
 
-                            var SetvolumneSettings = (StackPanel)((RadioButton)SetVolumeRB.First(rb => ((TextBlock)((StackPanel)((RadioButton)rb).Content).Children[0]).Text.Contains("Set volume"))).Content;
+                            var SetVolumeSettings = (StackPanel)((RadioButton)SetVolumeRB.First(rb => ((TextBlock)((StackPanel)((RadioButton)rb).Content).Children[0]).Text.Contains("Set volume"))).Content;
 
                             // A Set entry reads "Audio [Set] [device] [value]", so the third
                             // bracket is the volume. For example, "Audio [Set] [Mic] [40]" gives
                             // "40".
-                            var stingss = Regex.Matches(ConfigString, @"\[[^\[^]*\]");
-                            ((TextBox)SetvolumneSettings.Children[1]).Text = stingss[2].Value.Trim(new[] { '[', ']' }).Trim(' ');
+                            var brackets = Regex.Matches(ConfigString, @"\[[^\[^]*\]");
+                            ((TextBox)SetVolumeSettings.Children[1]).Text = brackets[2].Value.Trim(new[] { '[', ']' }).Trim(' ');
                         }
                     }
 
@@ -153,8 +152,8 @@ namespace LaunchPadForOBS_5
                     else if (ConfigString.StartsWith("Transition"))
                     {
                         CB_Transition.IsChecked = true;
-                        LB_TransScene.SelectedItem = dataWrangler.SecenesNames[dataWrangler.SecenesNames.IndexOf(dataWrangler.SecenesNames.First(sn => ConfigString.Contains("[" + sn + "]")))];
-                        LB_TransitionTransitions.SelectedItem = dataWrangler.SeceneTransitions[dataWrangler.SeceneTransitions.IndexOf(dataWrangler.SeceneTransitions.First(sn => ConfigString.Contains("[" + sn.Name + "]")))];
+                        LB_TransScene.SelectedItem = dataWrangler.SecenesNames.First(sn => ConfigString.Contains("[" + sn + "]"));
+                        LB_TransitionTransitions.SelectedItem = dataWrangler.SeceneTransitions.First(sn => ConfigString.Contains("[" + sn.Name + "]"));
                         // The entry reads "Transition [scene] [transition] [ms]". Splitting on "["
                         // gives "Transition ", "scene] ", "transition] " and "300]", and trimming
                         // "]" from the last piece leaves "300".
@@ -165,7 +164,7 @@ namespace LaunchPadForOBS_5
                     else if (ConfigString.StartsWith("Preview"))
                     {
                         CB_Preview.IsChecked = true;
-                        LB_PrevScene.SelectedItem = dataWrangler.SecenesNames[dataWrangler.SecenesNames.IndexOf(dataWrangler.SecenesNames.First(sn => ConfigString.Contains("[" + sn + "]")))];
+                        LB_PrevScene.SelectedItem = dataWrangler.SecenesNames.First(sn => ConfigString.Contains("[" + sn + "]"));
                     }
 
                     else if (ConfigString.StartsWith("Items")) { Dispatcher.Invoke(() =>
@@ -372,10 +371,10 @@ namespace LaunchPadForOBS_5
                 }
 
                 if (LB_SceneItemList.SelectedItem == null || LB_SceneList.SelectedItem == null) throw new Exception();
-                var visiblility = "False";
-                if (RB_SCIVisible.IsChecked == true) visiblility = "True";
-                else if (RB_SCIToggle.IsChecked == true) visiblility = "Toggle";
-                Description += "[" + LB_SceneList.SelectedItem + "] [" + LB_SceneItemList.SelectedItem + "] [" + visiblility + "] [" + (CB_SCIApplyPosition.IsChecked == true ? TB_SCIPosition.Text : "unchanged") + "]";
+                var visibility = "False";
+                if (RB_SCIVisible.IsChecked == true) visibility = "True";
+                else if (RB_SCIToggle.IsChecked == true) visibility = "Toggle";
+                Description += "[" + LB_SceneList.SelectedItem + "] [" + LB_SceneItemList.SelectedItem + "] [" + visibility + "] [" + (CB_SCIApplyPosition.IsChecked == true ? TB_SCIPosition.Text : "unchanged") + "]";
             }
 
             if ((bool)CB_SoundBoard.IsChecked)
@@ -464,10 +463,10 @@ namespace LaunchPadForOBS_5
 
         private void On_ChooseSoundClip(object sender, RoutedEventArgs e)
         {
-            var oFD = new Microsoft.Win32.OpenFileDialog {Filter = "wav files|*.wav|mp3 files|*.mp3|All Files|*.*"};
-            if (oFD.ShowDialog() == true)
+            var openFileDialog = new Microsoft.Win32.OpenFileDialog {Filter = "wav files|*.wav|mp3 files|*.mp3|All Files|*.*"};
+            if (openFileDialog.ShowDialog() == true)
             {
-                TB_MediaPath.Text = oFD.FileName;
+                TB_MediaPath.Text = openFileDialog.FileName;
             }
         }
 
@@ -506,37 +505,37 @@ namespace LaunchPadForOBS_5
         
         private void OnListUp(object sender, RoutedEventArgs e)
         {
-            if (((ListBox)LBMacro).SelectedIndex == 0 || ((ListBox)LBMacro).SelectedIndex == -1)
+            if (LBMacro.SelectedIndex == 0 || LBMacro.SelectedIndex == -1)
                 return;
             // The item is inserted one place above, and then the entry at the current selected
             // index is removed, so the pair moves the selection up by one step.
-            var originalIndex = ((ListBox)LBMacro).SelectedIndex - 1;
-            ((ListBox)LBMacro).Items.Insert(((ListBox)LBMacro).SelectedIndex - 1, ((ListBox)LBMacro).SelectedItem);
-            ((ListBox)LBMacro).Items.RemoveAt(((ListBox)LBMacro).SelectedIndex);
-            ((ListBox)LBMacro).SelectedIndex = originalIndex;
+            var originalIndex = LBMacro.SelectedIndex - 1;
+            LBMacro.Items.Insert(LBMacro.SelectedIndex - 1, LBMacro.SelectedItem);
+            LBMacro.Items.RemoveAt(LBMacro.SelectedIndex);
+            LBMacro.SelectedIndex = originalIndex;
         }
         
         private void OnListDown(object sender, RoutedEventArgs e)
         {
-            if (((ListBox)LBMacro).SelectedIndex == ((ListBox)LBMacro).Items.Count - 1 || ((ListBox)LBMacro).SelectedIndex == -1)
+            if (LBMacro.SelectedIndex == LBMacro.Items.Count - 1 || LBMacro.SelectedIndex == -1)
                 return;
             // Inserting at index + 2 places the copy after the next item. Removing the original,
             // which sits before it, then leaves the copy at index + 1.
-            var originalIndex = ((ListBox)LBMacro).SelectedIndex + 1;
-            ((ListBox)LBMacro).Items.Insert(((ListBox)LBMacro).SelectedIndex + 2, ((ListBox)LBMacro).SelectedItem);
-            ((ListBox)LBMacro).Items.RemoveAt(((ListBox)LBMacro).SelectedIndex);
-            ((ListBox)LBMacro).SelectedIndex = originalIndex;
+            var originalIndex = LBMacro.SelectedIndex + 1;
+            LBMacro.Items.Insert(LBMacro.SelectedIndex + 2, LBMacro.SelectedItem);
+            LBMacro.Items.RemoveAt(LBMacro.SelectedIndex);
+            LBMacro.SelectedIndex = originalIndex;
         }
         
         private void OnListDelete(object sender, RoutedEventArgs e)
         {
-            if (((ListBox)LBMacro).SelectedIndex == -1)
+            if (LBMacro.SelectedIndex == -1)
                 return;
             // Keeping the same index selects the item that moved up into the deleted slot. Past
             // the end of the list, the index selects nothing.
-            var originalIndex = ((ListBox)LBMacro).SelectedIndex;
-            ((ListBox)LBMacro).Items.RemoveAt(((ListBox)LBMacro).SelectedIndex);
-            ((ListBox)LBMacro).SelectedIndex = originalIndex;
+            var originalIndex = LBMacro.SelectedIndex;
+            LBMacro.Items.RemoveAt(LBMacro.SelectedIndex);
+            LBMacro.SelectedIndex = originalIndex;
         }
 
         private void OnAddBreak(object sender, RoutedEventArgs e)
