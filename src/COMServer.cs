@@ -90,11 +90,11 @@ namespace LaunchPadForOBS_5
                             PingedPads.Remove(pad);
                         }
                     }
-                    foreach (MidiDevice MDLoopVariable in WebPads.Where(P => P.IsWeb))
+                    foreach (MidiDevice webPad in WebPads.Where(P => P.IsWeb))
                     {
-                        Send(MDLoopVariable.Name + "|Ping");
-                        if (!PingedPads.ContainsKey(MDLoopVariable))
-                            PingedPads.Add(MDLoopVariable, DateTime.Now);
+                        Send(webPad.Name + "|Ping");
+                        if (!PingedPads.ContainsKey(webPad))
+                            PingedPads.Add(webPad, DateTime.Now);
                     }
                 }
             }
@@ -144,7 +144,7 @@ namespace LaunchPadForOBS_5
                         TcpClient client = server.AcceptTcpClient();
                         Console.WriteLine("Connected!");
 
-                        Thread t = new Thread(new ParameterizedThreadStart(HandleDeivce))
+                        Thread t = new Thread(new ParameterizedThreadStart(HandleDevice))
                         {
                             IsBackground = true
                         };
@@ -153,7 +153,7 @@ namespace LaunchPadForOBS_5
                 }
                 catch (SocketException err)
                 {
-                    if (err.ErrorCode == 10004) IsRunning = false;
+                    if (err.SocketErrorCode == SocketError.Interrupted) IsRunning = false;
                     else
                         Console.WriteLine("SocketException: {0}", err);
                 }
@@ -161,7 +161,7 @@ namespace LaunchPadForOBS_5
             listen.Start();
         }
 
-        public void HandleDeivce(Object obj)
+        public void HandleDevice(Object obj)
         {
             try
             {
