@@ -23,7 +23,7 @@ namespace LaunchPadForOBS_5
         {
             InitializeComponent();
             Directory.CreateDirectory(DataWrangler.Folder);
-            Reporting.ExeptionThrown += (sender, text) => Dispatcher.BeginInvoke(new Action(() => TBStatus.Text = text));
+            Reporting.ExceptionThrown += (sender, text) => Dispatcher.BeginInvoke(new Action(() => TBStatus.Text = text));
             if (Properties.Settings.Default.ReportErorrs)
             {
                 Task.Run(() => Reporting.Register());

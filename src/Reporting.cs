@@ -8,7 +8,7 @@ namespace LaunchPadForOBS_5
     static class Reporting
     {
         private static string lastError = "";
-        public static event EventHandler<string> ExeptionThrown;
+        public static event EventHandler<string> ExceptionThrown;
         public static void Report(string Text)
         {
             try
@@ -22,16 +22,16 @@ namespace LaunchPadForOBS_5
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create("http://api.pelvivio.de/api.php");
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "POST";
-                using (StreamWriter val = new StreamWriter(httpWebRequest.GetRequestStream()))
+                using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
                 {
                     string text = Newtonsoft.Json.JsonConvert.SerializeObject(new { Mode = "Error", UserID = Settings.Default.UserID, Text = Text, App = "Launchpad" });
-                    val.Write(text);
+                    streamWriter.Write(text);
                 }
-                using (StreamReader val2 = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()))
+                using (StreamReader streamReader = new StreamReader(httpWebRequest.GetResponse().GetResponseStream()))
                 {
-                    val2.ReadToEnd();
+                    streamReader.ReadToEnd();
                 }
-                ExeptionThrown.Invoke(null, Text);
+                ExceptionThrown.Invoke(null, Text);
             }
             catch (Exception) { }
         }
@@ -43,15 +43,15 @@ namespace LaunchPadForOBS_5
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create("http://api.pelvivio.de/api.php");
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "POST";
-                using (StreamWriter val = new StreamWriter(httpWebRequest.GetRequestStream()))
+                using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
                 {
                     string text = string.IsNullOrEmpty(Settings.Default.UserID) ? "{\"Mode\":\"Register\"}" : "{\"Mode\":\"Register\",\"UserID\":\"" + Settings.Default.UserID + "\"}";
-                    val.Write(text);
+                    streamWriter.Write(text);
                 }
-                using (StreamReader val2 = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()))
+                using (StreamReader streamReader = new StreamReader(httpWebRequest.GetResponse().GetResponseStream()))
                 {
-                    var item = val2.ReadToEnd();
-                    dynamic results = Newtonsoft.Json.JsonConvert.DeserializeObject(item);
+                    var response = streamReader.ReadToEnd();
+                    dynamic results = Newtonsoft.Json.JsonConvert.DeserializeObject(response);
                     if (string.IsNullOrEmpty(Settings.Default.UserID) && !string.IsNullOrEmpty(results.UserID.ToString()))
                     {
                         Settings.Default.UserID = results.UserID;
