@@ -128,18 +128,18 @@ namespace LaunchPadForOBS_5
         }
 
         //button mapping for the device
-        private Dictionary<string, PadKey[,]> buttonConfig = new Dictionary<string, PadKey[,]>();
+        private Dictionary<string, PadKey[,]> buttonMapping = new Dictionary<string, PadKey[,]>();
 
         public Dictionary<string, PadKey[,]> ButtonMapping
         {
             get
             {
-                return buttonConfig;
+                return buttonMapping;
             }
 
             set
             {
-                buttonConfig = value;
+                buttonMapping = value;
                 OnPropertyChanged();
             }
         }
@@ -313,10 +313,10 @@ namespace LaunchPadForOBS_5
             OutputDevice.SendSysEx(new byte[] { 240, 0, 32, 41, 2, 13, 3, 0, (byte)Pitch, (byte)velocity,247 });
         }
         //overwrite the color of a button(The mk3 has a rgb mode that can be activated through sysex messages)
-        public void SetColor(Channel channel, Control Pitch, int velocity)
+        public void SetColor(Channel channel, Control control, int velocity)
         {
-            OutputDevice.SendControlChange(channel, Pitch, velocity);
-            OutputDevice.SendSysEx(new byte[] { 240, 0, 32, 41, 2, 13, 3, 0, (byte)Pitch, (byte)velocity, 247 });
+            OutputDevice.SendControlChange(channel, control, velocity);
+            OutputDevice.SendSysEx(new byte[] { 240, 0, 32, 41, 2, 13, 3, 0, (byte)control, (byte)velocity, 247 });
         }
     }
 }

@@ -9,7 +9,7 @@ namespace LaunchPadForOBS_5
     {
         public Color BlinkingColor { get; set; } = Colors.Yellow;
         private KeyValuePair<string, Point> description;
-        private Colors color;
+        private Color color;
 
         public KeyValuePair<string, Point> Description
         {
@@ -17,7 +17,7 @@ namespace LaunchPadForOBS_5
             set { description = value; }
         }
 
-        public Colors Color
+        public Color Color
         {
             get { return color; }
             set { color = value; }
