@@ -515,20 +515,20 @@ namespace LaunchPadForOBS_5
                 // The old grids are kept so that cells within the overlap of old and new sizes
                 // survive the resize. For example, going from 8x8 to 4x10 keeps [0..3, 0..7], and
                 // the new cells stay null.
-                Dictionary<string, PadKey[,]> temp = CurrentConfig;
+                Dictionary<string, PadKey[,]> oldConfig = CurrentConfig;
 
                 MatchConfigSizeToLayout();
                 SetRegionVisibility();
 
-                foreach (KeyValuePair<string, PadKey[,]> kvp in temp)
+                foreach (KeyValuePair<string, PadKey[,]> kvp in oldConfig)
                 {
                     // A region that has just been turned on has no old grid, so it starts out
                     // fully unmapped.
-                    if (CurrentConfig.ContainsKey(kvp.Key.ToString()))
+                    if (CurrentConfig.ContainsKey(kvp.Key))
                     {
-                        for (int i = 0; i < CurrentConfig[kvp.Key.ToString()].GetLength(0); i++)
+                        for (int i = 0; i < CurrentConfig[kvp.Key].GetLength(0); i++)
                         {
-                            for (int j = 0; j < CurrentConfig[kvp.Key.ToString()].GetLength(1); j++)
+                            for (int j = 0; j < CurrentConfig[kvp.Key].GetLength(1); j++)
                             {
                                 if (kvp.Value.GetLength(0) > i)
                                 {
@@ -592,15 +592,15 @@ namespace LaunchPadForOBS_5
         {
             try
             {
-                SaveFileDialog openFileDialog = new SaveFileDialog();
+                SaveFileDialog saveFileDialog = new SaveFileDialog();
 
-                openFileDialog.Filter = "Pad config Files (*.hpc)|*.hpc";
-                openFileDialog.DefaultExt = "lfo";
-                openFileDialog.AddExtension = true;
+                saveFileDialog.Filter = "Pad config Files (*.hpc)|*.hpc";
+                saveFileDialog.DefaultExt = "lfo";
+                saveFileDialog.AddExtension = true;
 
-                if (openFileDialog.ShowDialog() == true)
+                if (saveFileDialog.ShowDialog() == true)
                 {
-                    using (StreamWriter w = new StreamWriter(openFileDialog.FileName))
+                    using (StreamWriter w = new StreamWriter(saveFileDialog.FileName))
                     {
                         // The first line is the pad name followed by ';', the separator that
                         // OnLoadConfigFromFile splits on.
