@@ -122,8 +122,7 @@ namespace LaunchPadForOBS_5
             using(var sw = new StreamWriter(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), AppDomain.CurrentDomain.FriendlyName, "BannedPads.conf")))
             {
                 var bp = LBBannedPads.Items.OfType<Object>().Select(item => item.ToString()).Concat(bannedPads.Where(name => name != "" && !LBAvailablePads.Items.Contains(name) && !LBBannedPads.Items.Contains(name))).ToArray();
-                var str = String.Join(",", bp);
-                sw.Write(str);
+                sw.Write(String.Join(",", bp));
             }
             // Only pads already in CurrentPads get their Ignored flag updated; setting Ignored
             // also forces Active off, and clearing it turns Active back on.
